@@ -9,8 +9,8 @@ using System;
 public static class Localization
 {
     /// <summary>
-    /// Keyed by string.GetHashCode of the file's key text, not the text itself, so two keys with
-    /// the same hash collide as duplicates.
+    /// Keyed by KeyHash of the file's key text, not the text itself, so two keys with the same hash
+    /// collide as duplicates.
     /// </summary>
     public static Dictionary<int, string> localizedStrings = new Dictionary<int, string>();
     public static Action OnLanguageChanged;
@@ -76,7 +76,7 @@ public static class Localization
                 string value = linesOfData[lineIndex].Remove(0, key.Length + 1);
 
                 // add non-empty entry to dictionary, keyed by a HASH of the key
-                localizedStrings.Add(key.GetHashCode(), value);
+                localizedStrings.Add(KeyHash(key), value);
             }
             catch
             {
@@ -90,6 +90,17 @@ public static class Localization
         currentLanguage = language;
         if (OnLanguageChanged != null)
             OnLanguageChanged();
+    }
+
+    /// <summary>
+    /// The classic 31-based string hash (h = 31 * h + c), the same on every runtime: "GO" is 2280.
+    /// </summary>
+    public static int KeyHash(string key)
+    {
+        int hash = 0;
+        foreach (char c in key)
+            hash = unchecked(31 * hash + c);
+        return hash;
     }
 
     /// <summary>
@@ -107,9 +118,8 @@ public static class Localization
     }
 
     /// <summary>
-    /// Each value must equal GetHashCode of the key text in the language files on the running
-    /// runtime. A new key needs its hash computed the same way, and a runtime whose string hashing
-    /// differs breaks every lookup.
+    /// Each value must equal KeyHash of the key text in the language files. A new key needs its hash
+    /// computed the same way.
     /// </summary>
     public enum Keys
     {

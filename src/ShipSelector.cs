@@ -156,14 +156,14 @@ public class ShipSelector : MonoBehaviour,IDragHandler, IBeginDragHandler, IEndD
 	}
 
 	public void OnDrag(PointerEventData eventData) {	
-		if(global::Game.State != global::Game.GameState.Main) return;
+		if(global::Game.State != global::Game.GameState.MainMenu) return;
 		if(MenuManager.Instance.CurrentMenu != MenuManager.Menus.Main) return;
 		xDrag = eventData.delta.x;
 		selectedShip = -1;
 	}
 
 	public void OnBeginDrag(PointerEventData eventData) {
-		if(global::Game.State != global::Game.GameState.Main) return;
+		if(global::Game.State != global::Game.GameState.MainMenu) return;
 		if(MenuManager.Instance.CurrentMenu != MenuManager.Menus.Main) return;
 		selectedShip = -1;
 	}

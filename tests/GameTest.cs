@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test builds the scene through the start, on fresh player prefs, and fails on any exception the
+/// scripts log.
+/// </summary>
+public abstract class GameTest : IDisposable
+{
+    protected readonly List<string> logs = new List<string>();
+    readonly List<string> exceptions = new List<string>();
+
+    protected GameTest()
+    {
+        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
+        PlayerPrefs.DeleteAll();
+        Load();
+    }
+
+    /// <summary>Builds the scene again, as a second start of the game on the same prefs.</summary>
+    protected void Load()
+    {
+        Application.logMessageReceived -= OnLog;
+        SceneSetup.Load();
+        Application.logMessageReceived += OnLog;
+        Engine.Step();
+    }
+
+    void OnLog(string condition, string stackTrace, LogType type)
+    {
+        logs.Add(condition);
+        if (type == LogType.Exception)
+            exceptions.Add(condition + "\n" + stackTrace);
+    }
+
+    public virtual void Dispose()
+    {
+        Application.logMessageReceived -= OnLog;
+        Assert.Empty(exceptions);
+    }
+
+    protected static void Run(float seconds) { Engine.Run(seconds); }
+
+    protected static T Find<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectOfType<T>(); }
+
+    protected static MenuManager Menus { get { return MenuManager.Instance; } }
+
+    /// <summary>Boot gives way to Main after its two seconds.</summary>
+    protected static void ToMainMenu() { Run(2.5f); }
+}
