@@ -39,8 +39,8 @@ public static class SceneSetup
         game.blackHole = Node("BlackHole", null, typeof(BlackHole)).GetComponent<BlackHole>();
         game.blackHole.transform.position = new Vector3(0, -14);
 
-        // The play area is the camera's view; a ship outside it dies.
-        Boundary("BoundaryTop", new Vector2(0, 12), new Vector2(20, 4));
+        // Around the play area; the top one above where a ship drops in from.
+        Boundary("BoundaryTop", new Vector2(0, positionY + 24), new Vector2(20, 4));
         Boundary("BoundaryBottom", new Vector2(0, -12), new Vector2(20, 4));
         Boundary("BoundaryLeft", new Vector2(-8, 0), new Vector2(4, 28));
         Boundary("BoundaryRight", new Vector2(8, 0), new Vector2(4, 28));
@@ -144,11 +144,11 @@ public static class SceneSetup
         {
             GameObject root = Node("Ship" + id, null, typeof(Rigidbody2D), typeof(CircleCollider2D), typeof(PhotonView));
             Rigidbody2D body = root.GetComponent<Rigidbody2D>();
-            body.inertia = 0.3f;
+            body.inertia = 0.1f;
             body.drag = 1f;
             body.angularDrag = 1f;
             Ship ship = root.AddComponent<Ship>();
-            ship.boosterStrength = 2.5f;
+            ship.boosterStrength = 1.1f;
             ship.explosionPrefab = explosion;
             ship.shipPlayerColors = new[] { Color.white, new Color(1, 0.4f, 0.4f, 1), new Color(0.4f, 0.6f, 1, 1) };
             ship.shipVisual = Node("Visual", root.transform, typeof(MeshRenderer)).transform;

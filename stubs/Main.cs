@@ -17,7 +17,8 @@ public static class Player
     public static void Main()
     {
         Application.logMessageReceived += (condition, stackTrace, type) =>
-            Console.WriteLine(type == LogType.Log ? condition : type + ": " + condition);
+            Console.WriteLine(type == LogType.Log ? condition : type + ": " + condition
+                + (type == LogType.Exception ? "\n" + stackTrace : string.Empty));
         try
         {
             ApiServer.Start();
@@ -176,9 +177,21 @@ public static class Player
         return t == top || t.parent == null ? t.name : PathOf(t.parent, top) + "/" + t.name;
     }
 
+    /// <summary>Not faded out, not scaled to nothing.</summary>
+    static bool Visible(Text text)
+    {
+        for (Transform t = text.transform; t != null; t = t.parent)
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if ((group && group.alpha == 0) || t.localScale.x == 0)
+                return false;
+        }
+        return text.color.a > 0 && !string.IsNullOrEmpty(text.text);
+    }
+
     static void PrintTexts(Transform under)
     {
-        foreach (Text text in under.GetComponentsInChildren<Text>().Where(t => !string.IsNullOrEmpty(t.text)))
+        foreach (Text text in under.GetComponentsInChildren<Text>().Where(Visible))
             Console.WriteLine("  " + PathOf(text.transform, under) + ": " + text.text.Replace("\n", " | "));
     }
 

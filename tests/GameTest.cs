@@ -52,4 +52,25 @@ public abstract class GameTest : IDisposable
 
     /// <summary>Boot gives way to Main after its two seconds.</summary>
     protected static void ToMainMenu() { Run(2.5f); }
+
+    protected static readonly Vector2 left = new Vector2(100, 900), right = new Vector2(1000, 900);
+
+    /// <summary>Single player from the main menu, the ship dropped in, then a touch to go.</summary>
+    protected static Ship StartRound()
+    {
+        ToMainMenu();
+        Find<Menu_Main>().OnClickSinglePlayer();
+        Run(1.5f);
+        Input.SetTouches(left, right);
+        Run(0.1f);
+        return Game.myShip;
+    }
+
+    /// <summary>Lets the local ship fall into the lower boundary.</summary>
+    protected static void Die()
+    {
+        Input.SetTouches();
+        Game.myShip.GetComponent<Rigidbody2D>().position = new Vector2(0, -11);
+        Run(0.1f);
+    }
 }

@@ -323,13 +323,22 @@ namespace UnityEngine
                 Component component = obj as Component;
                 if (go != null)
                 {
-                    DestroyTree(go);
+                    // Every component still finds the others while it hears OnDisable and OnDestroy.
+                    Component[] tree = go.GetComponentsInChildrenAll();
+                    Retire(tree);
+                    foreach (Component retired in tree)
+                    {
+                        retired.mDestroyed = true;
+                        retired.gameObject.mDestroyed = true;
+                        objects.Remove(retired.gameObject);
+                    }
                     if (go.transform.parent != null)
                         go.transform.parent.children.Remove(go.transform);
                 }
                 else if (component != null && !(component is Transform))
                 {
-                    Retire(component);
+                    Retire(new[] { component });
+                    component.mDestroyed = true;
                     component.gameObject.components.Remove(component);
                 }
                 else if (component == null)
@@ -337,25 +346,14 @@ namespace UnityEngine
             }
         }
 
-        static void DestroyTree(GameObject go)
+        static void Retire(Component[] components)
         {
-            foreach (Component component in go.components.ToArray())
-                Retire(component);
-            foreach (Transform child in go.transform.children.ToArray())
-                DestroyTree(child.gameObject);
-            go.mDestroyed = true;
-            objects.Remove(go);
-        }
-
-        static void Retire(Component component)
-        {
-            if (component.awoken && IsLive(component.gameObject))
-            {
+            Component[] live = components.Where(c => c.awoken && IsLive(c.gameObject)).ToArray();
+            foreach (Component component in live)
                 if (component is Behaviour && ((Behaviour)component).enabled && component.gameObject.activeInHierarchy)
                     Send(component, "OnDisable");
+            foreach (Component component in live)
                 Send(component, "OnDestroy");
-            }
-            component.mDestroyed = true;
         }
 
         /// <summary>Clones the object's tree with its components' serialized fields; references inside the

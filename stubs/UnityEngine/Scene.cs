@@ -47,6 +47,7 @@ namespace UnityEngine
         public static void DontDestroyOnLoad(Object target) { }
         public static Object FindObjectOfType(Type type) { return Engine.Find(type).FirstOrDefault(); }
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
+        public static T[] FindObjectsOfType<T>() where T : Object { return Engine.Find(typeof(T)).Cast<T>().ToArray(); }
         public static T Instantiate<T>(T original) where T : Object { return Engine.Instantiate(original); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return Engine.Instantiate(original, position, rotation); }
     }
@@ -110,6 +111,12 @@ namespace UnityEngine
             if (activeInHierarchy)
                 Collect(found);
             return found.ToArray();
+        }
+
+        /// <summary>Every component of the tree, inactive ones included.</summary>
+        internal Component[] GetComponentsInChildrenAll()
+        {
+            return components.Concat(transform.children.SelectMany(child => child.gameObject.GetComponentsInChildrenAll())).ToArray();
         }
 
         void Collect<T>(List<T> found)
