@@ -148,6 +148,7 @@ public class Game : MonoBehaviour
         mPlayerData = null;
         clientShips = new List<Ship>();
         lastFlips = new List<float>();
+        gamesSinceAd = 0;
         State = GameState.MainMenu;
 
         Subscribe(MessageType.ShowMenu, OnShowMenu);

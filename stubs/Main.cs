@@ -136,6 +136,15 @@ public static class Player
             Console.WriteLine("no live " + typeName);
             return;
         }
+        for (Transform t = ((Component)component).transform; t != null; t = t.parent)
+        {
+            CanvasGroup group = t.GetComponent<CanvasGroup>();
+            if (group && !group.interactable)
+            {
+                Console.WriteLine("(" + typeName + " is not interactable now)");
+                return;
+            }
+        }
         int count = argument == null ? 0 : 1;
         foreach (MethodInfo method in type.GetMethods().Where(m => m.Name == methodName && m.GetParameters().Length == count))
         {
