@@ -146,11 +146,14 @@ public class MenuManager : MonoBehaviour
         FB.Login(fbPermissions, r =>
             {
                 Menu.eventSystem.enabled = true;
+                if(string.IsNullOrEmpty(r.Error))
+                    Game.BroadcastMessage(new Game.GameMessage(Game.MessageType.FacebookLoginSuccess));
             });
     }
 
     /// <summary>
-    /// onLogin may be null. Input comes back before the callback runs, whatever the result.
+    /// onLogin may be null. Input comes back before the callback runs, whatever the result; a login
+    /// without error is announced first.
     /// </summary>
     public void LoginToFacebook(Action<FBResult> onLogin = null)
     {
@@ -158,6 +161,8 @@ public class MenuManager : MonoBehaviour
         FB.Login(fbPermissions, r =>
             {
                 Menu.eventSystem.enabled = true;
+                if(string.IsNullOrEmpty(r.Error))
+                    Game.BroadcastMessage(new Game.GameMessage(Game.MessageType.FacebookLoginSuccess));
                 if(onLogin != null)
                     onLogin(r);
             });

@@ -244,6 +244,7 @@ public class Menu_Leaderboard : Menu
 
 	public void InputToUpper(string text)
 	{
+		this.nameInput.text = text.ToUpper();
 	}
 
 	public void ValidateInput(string text)

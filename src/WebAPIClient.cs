@@ -143,6 +143,7 @@ public class WebAPIClient : MonoBehaviour
 
     private void DisposeWWW(WWW www)
     {
+        www.Dispose();
     }
 
     public void Post(byte[] data, string route, Action<string> onSuccess = null, Action<string> onFailure = null)

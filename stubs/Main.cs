@@ -145,6 +145,9 @@ public static class Player
                 return;
             }
         }
+        // An input field left empty sends an empty text.
+        if (argument == null && !type.GetMethods().Any(m => m.Name == methodName && m.GetParameters().Length == 0))
+            argument = string.Empty;
         int count = argument == null ? 0 : 1;
         foreach (MethodInfo method in type.GetMethods().Where(m => m.Name == methodName && m.GetParameters().Length == count))
         {
