@@ -143,6 +143,8 @@ public static class PhotonNetwork
     static List<Action> pending = new List<Action>();
     static readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     static readonly List<PhotonView> views = new List<PhotonView>();
+    /// <summary>Every remote player met, so the objects of one that left still know their owner.</summary>
+    static readonly Dictionary<int, PhotonPlayer> known = new Dictionary<int, PhotonPlayer>();
 
     static PhotonNetwork()
     {
@@ -160,6 +162,7 @@ public static class PhotonNetwork
         pending.Clear();
         players.Clear();
         views.Clear();
+        known.Clear();
         player = new PhotonPlayer(-1, string.Empty);
         OnEventCall = null;
         failNextConnect = false;
@@ -189,7 +192,8 @@ public static class PhotonNetwork
 
     internal static PhotonPlayer Player(int id)
     {
-        return id == player.ID ? player : players.FirstOrDefault(p => p.ID == id);
+        PhotonPlayer remote;
+        return id == player.ID ? player : known.TryGetValue(id, out remote) ? remote : null;
     }
 
     static void Send(string message, object value = null) { Engine.Broadcast(message, value, true); }
@@ -328,6 +332,7 @@ public static class PhotonNetwork
     internal static PhotonPlayer Join(string name)
     {
         var remote = new PhotonPlayer(nextPlayerId++, name);
+        known.Add(remote.ID, remote);
         players.Add(remote);
         mRoom.players.Add(remote);
         return remote;

@@ -41,7 +41,7 @@ public abstract class GameTest : IDisposable
     public virtual void Dispose()
     {
         Application.logMessageReceived -= OnLog;
-        Assert.Empty(exceptions);
+        Assert.True(exceptions.Count == 0, string.Join("\n", exceptions));
     }
 
     protected static void Run(float seconds) { Engine.Run(seconds); }
