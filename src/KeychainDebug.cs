@@ -26,7 +26,7 @@ public class KeyChainDebug : MonoBehaviour
         {
             string userId;
             string uuid;
-            // With the current binding, both values print as empty.
+            // Both values print as empty when nothing is stored.
             KeyChainBinding.GetKeyChainUser(out userId, out uuid);
             Debug.Log(string.Format("userId: {0}, uuid: {1}", userId, uuid));
         }

@@ -85,6 +85,7 @@ public class Menu_Main : Menu
         GetComponent<CanvasGroup>().DOFade(1f, 0.25f).SetDelay(0.1f);
 
         audioButton.image.CrossFadeAlpha(audioEnabled ? 1f : 0.5f, 0.25f, true);
+        MenuManager.Instance.GetComponent<AudioSource>().enabled = audioEnabled;
         multiplayerButton.interactable = true;
         // Restore is offered only until purchases have been restored.
         restorePurchaseButton.gameObject.SetActive(!Game.HasRestoredPurchases());
@@ -270,6 +271,7 @@ public class Menu_Main : Menu
     {
         audioButton.image.CrossFadeAlpha(v ? 1f : 0.5f, 0.25f, true);
         audioEnabled = v;
+        MenuManager.Instance.GetComponent<AudioSource>().enabled = v;
     }
 
     public void OnRestorePurchasesClick()

@@ -140,7 +140,6 @@ namespace UnityEngine
 
     public class Application
     {
-        static readonly CultureInfo uiCulture = CultureInfo.CurrentUICulture;
         static string mPersistentDataPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Game");
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -164,7 +163,7 @@ namespace UnityEngine
         {
             get
             {
-                CultureInfo culture = uiCulture;
+                CultureInfo culture = CultureInfo.CurrentUICulture;
                 while (!culture.IsNeutralCulture && !culture.Equals(CultureInfo.InvariantCulture))
                     culture = culture.Parent;
                 SystemLanguage language;
