@@ -21,33 +21,20 @@ namespace Soomla.Store
 
     public class MarketItem
     {
-        public MarketItem(string productId, double price)
-        {
-            ProductId = productId;
-            Price = price;
-        }
-
-        public string ProductId { get; private set; }
+        public MarketItem(double price) { Price = price; }
         public double Price { get; private set; }
     }
 
     public class PurchaseWithMarket : PurchaseType
     {
-        public PurchaseWithMarket(string productId, double price) { MarketItem = new MarketItem(productId, price); }
+        public PurchaseWithMarket(string productId, double price) { MarketItem = new MarketItem(price); }
         public MarketItem MarketItem { get; private set; }
     }
 
     public abstract class VirtualItem
     {
-        protected VirtualItem(string name, string description, string itemId)
-        {
-            Name = name;
-            Description = description;
-            ItemId = itemId;
-        }
+        protected VirtualItem(string name, string description, string itemId) { ItemId = itemId; }
 
-        public string Name { get; private set; }
-        public string Description { get; private set; }
         public string ItemId { get; private set; }
     }
 

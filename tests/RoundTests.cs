@@ -57,6 +57,26 @@ public class RoundTests : GameTest
     }
 
     [Fact]
+    public void AnArrowKeyOrAJoystickAlsoStartsTheRun()
+    {
+        ToMainMenu();
+        Find<Menu_Main>().OnClickSinglePlayer();
+        Run(1.5f);
+        Input.SetKey(KeyCode.RightArrow, true);
+        Run(0.02f);
+        Assert.Equal(Game.GameState.Running, Game.State);
+        Input.SetKey(KeyCode.RightArrow, false);
+        Die();
+
+        Find<Menu_GameOver>().Retry();
+        Run(1.5f);
+        Assert.Equal(Game.GameState.GameOver, Game.State);
+        Input.SetAxis("JoystickLeft", 1);
+        Run(0.02f);
+        Assert.Equal(Game.GameState.Running, Game.State);
+    }
+
+    [Fact]
     public void BoostersLiftTurnAndLightTheShip()
     {
         Ship ship = StartRound();

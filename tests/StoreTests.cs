@@ -237,7 +237,7 @@ public class StoreTests : GameTest
         debug.DeleteData();
         Assert.Empty(Game.playerData.unlockedShips);
         Assert.Equal(0, Game.playerData.currency);
-        Assert.False(PlayerPrefs.HasKey("audio"));
+        Assert.Equal(-1, PlayerPrefs.GetInt("audio", -1));
 
         Input.SetKey(KeyCode.Escape, true);
         Run(0.1f);

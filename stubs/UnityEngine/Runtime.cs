@@ -47,13 +47,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Backspace = 8,
-        Return = 13,
         Escape = 27,
-        Space = 32,
-        UpArrow = 273,
-        DownArrow = 274,
         RightArrow = 275,
         LeftArrow = 276,
     }
@@ -66,13 +60,11 @@ namespace UnityEngine
     public class Input
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> down = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         static Touch[] mTouches = new Touch[0];
 
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static float GetAxis(string axisName) { float value; return axes.TryGetValue(axisName, out value) ? value : 0; }
         public static int touchCount { get { return mTouches.Length; } }
@@ -81,9 +73,9 @@ namespace UnityEngine
         /// <summary>For the player and the tests: a key goes down or up from the next frame on.</summary>
         public static void SetKey(KeyCode key, bool pressed)
         {
-            if (pressed && held.Add(key))
-                down.Add(key);
-            else if (!pressed && held.Remove(key))
+            if (pressed)
+                held.Add(key);
+            else if (held.Remove(key))
                 up.Add(key);
         }
 
@@ -94,7 +86,6 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            down.Clear();
             up.Clear();
         }
 
@@ -132,7 +123,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception,
@@ -187,8 +177,7 @@ namespace UnityEngine
 
         public static void Log(object message) { Application.Log(Text(message), string.Empty, LogType.Log); }
         public static void Log(object message, Object context) { Log(message); }
-        public static void LogWarning(object message) { Application.Log(Text(message), string.Empty, LogType.Warning); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
+        public static void LogWarning(object message, Object context) { Application.Log(Text(message), string.Empty, LogType.Warning); }
         public static void LogError(object message) { Application.Log(Text(message), string.Empty, LogType.Error); }
         public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Application.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception); }
@@ -243,7 +232,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) { Set(key, value); }
         public static string GetString(string key, string defaultValue = "") { object v; return Values.TryGetValue(key, out v) ? Convert.ToString(v) : defaultValue; }
         public static void SetString(string key, string value) { Set(key, value); }
-        public static bool HasKey(string key) { return Values.ContainsKey(key); }
 
         public static void DeleteKey(string key)
         {
@@ -418,7 +406,6 @@ namespace UnityEngine
         public Material material
         {
             get { return mMaterial ?? (mMaterial = new Material(mSharedMaterial)); }
-            set { mMaterial = value; }
         }
     }
 

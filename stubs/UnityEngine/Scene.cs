@@ -164,7 +164,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return mGameObject.GetComponentInChildren<T>(); }
         public T[] GetComponentsInChildren<T>() { return mGameObject.GetComponentsInChildren<T>(); }
         public T GetComponentInParent<T>() { return mGameObject.GetComponentInParent<T>(); }
-        public void SendMessage(string methodName, object value = null) { mGameObject.SendMessage(methodName, value); }
     }
 
     public class Behaviour : Component
