@@ -40,10 +40,15 @@ public class SettingsTests : GameTest
         CultureInfo culture = CultureInfo.CurrentUICulture;
         try
         {
-            CultureInfo.CurrentUICulture = new CultureInfo("de-DE");
+            CultureInfo.CurrentUICulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            Game.playerData.currency = 2500;
+            Game.playerData = Game.playerData;
             Load();
+            ToMainMenu();
             Assert.Equal(Localization.Languages.German, Localization.currentLanguage);
             Assert.Equal("SPIELEN", Find<Menu_Main>().playButtonLayout.GetComponentInChildren<Text>().text);
+            // The scripts' numbers keep the engine's invariant format.
+            Assert.Equal("2,500", Menus.gameLogo.GetComponentInChildren<Text>().text);
 
             CultureInfo.CurrentUICulture = new CultureInfo("nl-NL");
             Load();

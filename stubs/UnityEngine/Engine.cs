@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -53,6 +54,9 @@ namespace UnityEngine
         /// <summary>Clears the scene; what is built until EndScene wakes together, as a loaded scene.</summary>
         public static void BeginScene()
         {
+            // Scripts run in the invariant culture, as on the engine's runtime ("{0:n0}" gives "1,250");
+            // the UI culture stays the device's language.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             Clear();
             suspended++;
         }
