@@ -141,7 +141,6 @@ public static class PhotonNetwork
     static int nextViewId;
     static string avatarPrefab;
     static List<Action> pending = new List<Action>();
-    static readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
     static readonly List<PhotonView> views = new List<PhotonView>();
     /// <summary>Every remote player met, so the objects of one that left still know their owner.</summary>
     static readonly Dictionary<int, PhotonPlayer> known = new Dictionary<int, PhotonPlayer>();
@@ -160,7 +159,6 @@ public static class PhotonNetwork
         nextPlayerId = 1;
         nextViewId = 1;
         pending.Clear();
-        players.Clear();
         views.Clear();
         known.Clear();
         player = new PhotonPlayer(-1, string.Empty);
@@ -287,7 +285,6 @@ public static class PhotonNetwork
                 UnityEngine.Object.Destroy(view.gameObject);
         views.Clear();
         mRoom = null;
-        players.Clear();
     }
 
     public static bool RaiseEvent(byte eventCode, object eventContent, bool sendReliable, RaiseEventOptions options)
@@ -333,18 +330,20 @@ public static class PhotonNetwork
     {
         var remote = new PhotonPlayer(nextPlayerId++, name);
         known.Add(remote.ID, remote);
-        players.Add(remote);
         mRoom.players.Add(remote);
         return remote;
     }
 
     internal static void Leave(PhotonPlayer remote)
     {
-        players.Remove(remote);
         mRoom.players.Remove(remote);
     }
 
-    internal static PhotonPlayer Find(string name) { return players.FirstOrDefault(p => p.name == name); }
+    /// <summary>A remote player in the room by name.</summary>
+    internal static PhotonPlayer Find(string name)
+    {
+        return mRoom == null ? null : mRoom.players.FirstOrDefault(p => p != player && p.name == name);
+    }
     internal static string Avatar { get { return avatarPrefab; } }
 }
 
