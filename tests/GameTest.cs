@@ -66,6 +66,15 @@ public abstract class GameTest : IDisposable
         return Game.myShip;
     }
 
+    /// <summary>Presses and releases Escape, then runs the given seconds.</summary>
+    protected static void PressEscape(float seconds)
+    {
+        Input.SetKey(KeyCode.Escape, true);
+        Run(0.1f);
+        Input.SetKey(KeyCode.Escape, false);
+        Run(seconds);
+    }
+
     /// <summary>Lets the local ship fall into the lower boundary.</summary>
     protected static void Die()
     {

@@ -245,10 +245,7 @@ public class RoundTests : GameTest
         Input.SetTouches(left, right);
         Run(0.2f);
         Die();
-        Input.SetKey(KeyCode.Escape, true);
-        Run(0.1f);
-        Input.SetKey(KeyCode.Escape, false);
-        Run(1f);
+        PressEscape(1f);
         Assert.Equal(MenuManager.Menus.Main, Menus.CurrentMenu);
         Assert.Equal(Game.GameState.MainMenu, Game.State);
         Assert.False(PhotonNetwork.connected);

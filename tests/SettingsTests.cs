@@ -102,10 +102,7 @@ public class SettingsTests : GameTest
 
         credits.OnOpenUrl("http://www.wonkyship.example/credits");
         Assert.Contains("OpenURL http://www.wonkyship.example/credits", logs);
-        Input.SetKey(KeyCode.Escape, true);
-        Run(0.1f);
-        Input.SetKey(KeyCode.Escape, false);
-        Run(0.5f);
+        PressEscape(0.5f);
         Assert.Equal(MenuManager.Menus.Main, Menus.CurrentMenu);
         Assert.Equal(-405f, ((RectTransform)credits.transform).anchoredPosition.y, 1);
     }

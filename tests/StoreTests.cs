@@ -239,10 +239,7 @@ public class StoreTests : GameTest
         Assert.Equal(0, Game.playerData.currency);
         Assert.Equal(-1, PlayerPrefs.GetInt("audio", -1));
 
-        Input.SetKey(KeyCode.Escape, true);
-        Run(0.1f);
-        Input.SetKey(KeyCode.Escape, false);
-        Run(0.1f);
+        PressEscape(0.1f);
         Assert.Equal(MenuManager.Menus.Main, Menus.CurrentMenu);
     }
 }
