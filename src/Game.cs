@@ -101,7 +101,6 @@ public class Game : MonoBehaviour
     public static string AppIconUrl { get; set; } = "http://www.wonkyship.example/wonky_ship.png";
 
     private static readonly Dictionary<MessageType, List<Action<GameMessage>>> handlers = new Dictionary<MessageType, List<Action<GameMessage>>>();
-    private static PlayerGameData mPlayerData;
     private static IAdNetwork[] adNetworks;
     private static bool rewardedAd;
     private static Action<bool, string> purchaseCallback;
@@ -111,22 +110,17 @@ public class Game : MonoBehaviour
     private float nextAsteroid;
 
     /// <summary>
-    /// Loaded from PlayerPrefs on first use; setting it saves it.
+    /// Each read is a new copy from PlayerPrefs; setting it saves it.
     /// </summary>
     public static PlayerGameData playerData
     {
         get
         {
-            if (mPlayerData == null)
-            {
-                string json = PlayerPrefs.GetString(playerDataKey, string.Empty);
-                mPlayerData = string.IsNullOrEmpty(json) ? new PlayerGameData() : JsonConvert.DeserializeObject<PlayerGameData>(json);
-            }
-            return mPlayerData;
+            string json = PlayerPrefs.GetString(playerDataKey, string.Empty);
+            return string.IsNullOrEmpty(json) ? new PlayerGameData() : JsonConvert.DeserializeObject<PlayerGameData>(json);
         }
         set
         {
-            mPlayerData = value;
             PlayerPrefs.SetString(playerDataKey, JsonConvert.SerializeObject(value));
         }
     }
@@ -145,7 +139,6 @@ public class Game : MonoBehaviour
     void Awake()
     {
         Instance = this;
-        mPlayerData = null;
         clientShips = new List<Ship>();
         lastFlips = new List<float>();
         gamesSinceAd = 0;

@@ -50,6 +50,14 @@ public abstract class GameTest : IDisposable
 
     protected static MenuManager Menus { get { return MenuManager.Instance; } }
 
+    /// <summary>Changes the saved profile as the scripts do: read, change, set back.</summary>
+    protected static void Profile(System.Action<PlayerGameData> change)
+    {
+        PlayerGameData data = Game.playerData;
+        change(data);
+        Game.playerData = data;
+    }
+
     /// <summary>Boot gives way to Main after its two seconds.</summary>
     protected static void ToMainMenu() { Run(2.5f); }
 

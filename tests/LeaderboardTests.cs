@@ -143,7 +143,7 @@ public class LeaderboardTests : GameTest
     public void APlayerWithoutAScoreHasNoRank()
     {
         Menu_Leaderboard board = Open();
-        Game.playerData.name = "NOBODY";
+        Profile(data => data.name = "NOBODY");
         board.SetLeaderboard(1);
         Assert.Equal("RANK: ERROR", board.currentRank.text);
         Assert.Equal(Localization.LEADERBOARD_FAILED, Row(board, 0).Trim());

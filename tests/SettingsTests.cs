@@ -41,8 +41,7 @@ public class SettingsTests : GameTest
         try
         {
             CultureInfo.CurrentUICulture = CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            Game.playerData.currency = 2500;
-            Game.playerData = Game.playerData;
+            Profile(data => data.currency = 2500);
             Load();
             ToMainMenu();
             Assert.Equal(Localization.Languages.German, Localization.currentLanguage);

@@ -23,7 +23,7 @@ public class StoreTests : GameTest
 
     static void Coins(int currency)
     {
-        Game.playerData.currency = currency;
+        Profile(data => data.currency = currency);
         Find<ShipSelector>().SetInfo();
     }
 
@@ -82,17 +82,23 @@ public class StoreTests : GameTest
     public void EnoughCoinsUnlockAShipAndShowIt()
     {
         ToMainMenu();
-        Coins(500);
-        Find<ShipSelector>().UnlockShip(1);
+        Coins(1000);
+        Find<ShipSelector>().UnlockShip(2);
 
         Assert.Equal(0, Game.playerData.currency);
-        Assert.Contains(1, Game.playerData.unlockedShips);
-        Assert.True(Game.HasPurchasedItem("com.torlanex.wonkyship.ship01"));
+        Assert.True(Game.HasPurchasedItem("com.torlanex.wonkyship.ship02"));
         Assert.Equal(MenuManager.Menus.NewShip, Menus.CurrentMenu);
-        Assert.Equal("01", Find<Menu_NewShipMenu>().shipImage.texture.name);
+        Assert.Equal("02", Find<Menu_NewShipMenu>().shipImage.texture.name);
 
         Find<Menu_NewShipMenu>().ShowNextShip();
         Assert.Equal(MenuManager.Menus.Main, Menus.CurrentMenu);
+
+        // Each menu shown reads the profile; none saves its own additions.
+        Menus.ShowMenu(MenuManager.Menus.Leaderboard);
+        Run(1f);
+        PressEscape(1f);
+        Assert.Equal(MenuManager.Menus.Main, Menus.CurrentMenu);
+        Assert.Equal(new[] { 2 }, Game.playerData.unlockedShips);
     }
 
     [Fact]
