@@ -1,6 +1,8 @@
 // Stand-in for the game's leaderboard server, which is not here: an HttpListener on localhost at the
-// port WebAPIClient names, keeping in memory exactly what Game's routes need: users by name and device,
-// scores (all-time and this week's), positions, and uploaded images. The player and the tests start it.
+// port WebAPIClient names, serving exactly what Game's routes need: users by name and device, scores
+// (all-time and this week's), positions, and uploaded images. Users and scores are kept in ApiServer.json
+// in Application.persistentDataPath, read at the start and written on each change; images stay in memory.
+// The player and the tests start it.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -22,6 +24,12 @@ public static class ApiServer
         public DateTime time;
     }
 
+    class Saved
+    {
+        public Dictionary<string, string> users;
+        public List<Entry> scores;
+    }
+
     static HttpListener listener;
     static readonly object gate = new object();
     static readonly Dictionary<string, string> users = new Dictionary<string, string>();
@@ -33,10 +41,24 @@ public static class ApiServer
 
     public static bool running { get { return listener != null; } }
 
+    static string FilePath { get { return Path.Combine(UnityEngine.Application.persistentDataPath, "ApiServer.json"); } }
+
     public static void Start()
     {
         if (listener != null)
             return;
+        lock (gate)
+        {
+            users.Clear();
+            scores.Clear();
+            if (File.Exists(FilePath))
+            {
+                Saved saved = JsonConvert.DeserializeObject<Saved>(File.ReadAllText(FilePath));
+                foreach (var user in saved.users)
+                    users.Add(user.Key, user.Value);
+                scores.AddRange(saved.scores);
+            }
+        }
         listener = new HttpListener();
         listener.Prefixes.Add("http://localhost:" + port + "/");
         listener.Start();
@@ -52,7 +74,7 @@ public static class ApiServer
         listener = null;
     }
 
-    /// <summary>Forgets every user, score and image.</summary>
+    /// <summary>Forgets every user, score and image, in the file as well.</summary>
     public static void Clear()
     {
         lock (gate)
@@ -61,7 +83,13 @@ public static class ApiServer
             scores.Clear();
             images.Clear();
             now = () => DateTime.UtcNow;
+            Save();
         }
+    }
+
+    static void Save()
+    {
+        File.WriteAllText(FilePath, JsonConvert.SerializeObject(new Saved { users = users, scores = scores }));
     }
 
     static void Serve(HttpListener from)
@@ -125,7 +153,10 @@ public static class ApiServer
                 name = (string)user["name"];
                 answer = !string.IsNullOrEmpty(name) && !users.ContainsKey(name);
                 if ((bool)answer)
+                {
                     users.Add(name, (string)user["device"]);
+                    Save();
+                }
                 break;
             }
             case "POST /api/scores":
@@ -134,7 +165,10 @@ public static class ApiServer
                 name = (string)post["name"];
                 answer = name != null && users.TryGetValue(name, out registered) && registered == (string)post["device"];
                 if ((bool)answer)
+                {
                     scores.Add(new Entry { name = name, score = (int)post["score"], time = now() });
+                    Save();
+                }
                 break;
             }
             case "GET /api/scores":

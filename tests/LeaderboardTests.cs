@@ -90,6 +90,20 @@ public class LeaderboardTests : GameTest
     }
 
     [Fact]
+    public void ANamedPlayersBoardOutlastsAServerRestart()
+    {
+        Game.bestScore = 420;
+        Open().ValidateInput("ACE");
+        ApiServer.Stop();
+        ApiServer.Start();
+        Load();
+        Menu_Leaderboard board = Open();
+        board.SetLeaderboard(1);
+        Assert.Equal("1. ACE 420", Row(board, 0));
+        Assert.Equal("RANK: 1", board.currentRank.text);
+    }
+
+    [Fact]
     public void ThisDevicesOwnNameAuthenticatesAgain()
     {
         Menu_Leaderboard board = Open();
