@@ -257,7 +257,10 @@ public static class SceneSetup
         Label("Header", manager.PopupDialog.transform);
         Label("Body", manager.PopupDialog.transform);
         UINode("Animation", manager.PopupDialog.transform, typeof(DOTweenVisualManager));
-        Localized("Close", Widget<Button>("CloseButton", manager.PopupDialog.transform).transform, Localization.Keys.CLOSE);
+        Button close = Widget<Button>("CloseButton", manager.PopupDialog.transform);
+        Localized("Close", close.transform, Localization.Keys.CLOSE);
+        GameObject popup = manager.PopupDialog;
+        close.onClick.AddListener(() => popup.SetActive(false));
 
         manager.speechBubble = UINode("SpeechBubble", root, typeof(Image));
         Label("Speech", manager.speechBubble.transform);

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 public static class Player
 {
     const string usage = "commands: wait SECONDS | click COMPONENT.METHOD [ARG] | touch X Y [X Y] | release | key KEYCODE"
-        + " | drag DX | gui LABEL | type N TEXT | peer join|explode|leave NAME | screen | quit";
+        + " | drag DX | press PATH | gui LABEL | type N TEXT | peer join|explode|leave NAME | screen | quit";
 
     public static void Main()
     {
@@ -85,6 +85,11 @@ public static class Player
             case "drag":
                 if (InputAllowed())
                     Drag(float.Parse(rest, CultureInfo.InvariantCulture));
+                Engine.Step();
+                break;
+            case "press":
+                if (InputAllowed())
+                    Press(rest);
                 Engine.Step();
                 break;
             case "gui":
@@ -168,6 +173,17 @@ public static class Player
             return;
         }
         Console.WriteLine("no method " + target + " taking " + count + " argument(s)");
+    }
+
+    /// <summary>The Button at a path as the screen prints it: its onClick.</summary>
+    static void Press(string path)
+    {
+        Button button = UnityEngine.Object.FindObjectsOfType<Button>()
+            .FirstOrDefault(b => b.gameObject.activeInHierarchy && ("/" + PathOf(b.transform, null)).EndsWith("/" + path));
+        if (button)
+            button.onClick.Invoke();
+        else
+            Console.WriteLine("no button " + path);
     }
 
     /// <summary>Begin-drag, a drag over ten frames, end-drag on the ship carousel.</summary>

@@ -158,7 +158,7 @@ public class SettingsTests : GameTest
     }
 
     [Fact]
-    public void APopupShowsItsHeaderAndBodyInCapitals()
+    public void APopupShowsItsHeaderAndBodyInCapitalsAndCloses()
     {
         Menus.ShowPopup("Body text");
         Text[] texts = Menus.PopupDialog.GetComponentsInChildren<Text>();
@@ -166,6 +166,9 @@ public class SettingsTests : GameTest
         Assert.Equal("BODY TEXT", texts[1].text);
         Menus.ShowPopup("b", "Done");
         Assert.Equal("DONE", texts[0].text);
+
+        Menus.PopupDialog.GetComponentInChildren<Button>().onClick.Invoke();
+        Assert.False(Menus.PopupDialog.activeSelf);
     }
 
     [Fact]

@@ -1,8 +1,25 @@
 // Stand-in for the Unity engine's UI (UnityEngine.UI, UnityEngine.EventSystems): the widgets are plain
 // components holding their state; nothing is drawn. Also the Unity Ads stand-in
 // (UnityEngine.Advertisements: always supported and ready, a shown ad finishes at once) and the empty
-// UnityEngine.SocialPlatforms.Impl namespace that a using names.
+// UnityEngine.SocialPlatforms.Impl namespace that a using names, and UnityEngine.Events' UnityEvent for a
+// button's onClick.
 using System;
+
+namespace UnityEngine.Events
+{
+    public class UnityEvent
+    {
+        Action listeners;
+
+        public void AddListener(Action call) { listeners += call; }
+
+        public void Invoke()
+        {
+            if (listeners != null)
+                listeners();
+        }
+    }
+}
 
 namespace UnityEngine.UI
 {
@@ -40,7 +57,10 @@ namespace UnityEngine.UI
         public Image image { get { return GetComponent<Image>(); } }
     }
 
-    public class Button : Selectable { }
+    public class Button : Selectable
+    {
+        public Events.UnityEvent onClick { get; } = new Events.UnityEvent();
+    }
 
     public class Toggle : Selectable { }
 
