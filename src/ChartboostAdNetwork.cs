@@ -28,7 +28,7 @@ public class ChartboostAdNetwork : IAdNetwork {
 
             // Load failures are reported as time-outs; the timeout value itself is never used
             // here.
-            Chartboost.didFailToLoadInPlay += (location, error) => {
+            Chartboost.didFailToLoadInterstitial += (location, error) => {
 
                 OnAdTimedOut(this);
             };

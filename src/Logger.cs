@@ -101,8 +101,9 @@ public class Logger : MonoBehaviour
 
     void LogCallback(string condition, string stackTrace, LogType type)
     {
-        // Log, LogWarning and LogError set this before passing their message to Debug. The
-        // callback skips that one echo because those methods already broadcast it themselves.
+        // Log, LogWarning and LogError set this before passing their message to Debug and clear
+        // it after. The callback skips that one echo because those methods already broadcast it
+        // themselves.
         if (logToggle)
         {
             logToggle = false;
@@ -131,6 +132,7 @@ public class Logger : MonoBehaviour
         // Echoing to Unity's console depends on the android flag alone, on every platform.
         if (mInstance.android)
             Debug.Log(log, context);
+        logToggle = false;
 
         LogUDP(log, LogType.Log);
     }
@@ -145,6 +147,7 @@ public class Logger : MonoBehaviour
 
         if (mInstance.android)
             Debug.LogWarning(log, context);
+        logToggle = false;
 
         LogUDP(log, LogType.Warning);
     }
@@ -159,6 +162,7 @@ public class Logger : MonoBehaviour
 
         if (mInstance.android)
             Debug.LogError(log, context);
+        logToggle = false;
 
         LogUDP(log, LogType.Error);
     }
@@ -168,12 +172,12 @@ public class Logger : MonoBehaviour
         if (mInstance.udpBroadcast)
         {
             // Runs on a thread pool thread so the DNS lookup and the send stay off the caller's
-            // thread. Every failure is swallowed.
+            // thread. Every failure is swallowed, and the socket is closed either way.
             ThreadPool.QueueUserWorkItem(delegate
             {
                 try
                 {
-                    Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+                    using Socket sock = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                     sock.EnableBroadcast = true;
                     // ASCII encoding turns any non-ASCII character, such as most localized text,
                     // into '?'.

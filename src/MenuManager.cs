@@ -245,12 +245,13 @@ public class MenuManager : MonoBehaviour
         string speech = string.IsNullOrEmpty(textOverride) ? speechStrings[ UnityEngine.Random.Range( 0, speechStrings.Length ) ].ToUpper() : textOverride;
 
         speechBubble.GetComponentInChildren<Text>().text = speech;
-        // The bubble follows the transform every frame until it is hidden or the transform is
-        // destroyed, and then the loop returns false.
+        // The bubble follows the transform every frame until it is hidden, the transform is
+        // destroyed or the bubble is shown again, and then the loop returns false.
+        int bubbleId = ++speechBubbleId;
         ThreadedDelegate.ExecuteUpdateLoop(()=>
             {
 
-                if(speechBubble.activeSelf && transform)
+                if(speechBubble.activeSelf && transform && bubbleId == speechBubbleId)
                 {
                     viewport_position = Camera.main.WorldToViewportPoint(transform.position);
 
@@ -266,6 +267,7 @@ public class MenuManager : MonoBehaviour
     }
 
     private int currentColor = 0;
+    private int speechBubbleId = 0;
     PerformanceScaler performanceScaler;
 	void Awake () 
     {

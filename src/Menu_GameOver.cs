@@ -177,12 +177,12 @@ public class Menu_GameOver : Menu
     
     IEnumerator UploadPNG(string platform, Action<string> onUploadComplete)
     {
-        // An earlier upload URL is used again. This branch does not stop, so a new screenshot is
-        // still taken and uploaded afterwards.
+        // An earlier upload URL is used again, and no new screenshot is taken or uploaded.
         if(!string.IsNullOrEmpty(screenShotUrl))
         {
             onUploadComplete(screenShotUrl);
             MenuManager.Instance.ShowPopup(Localization.COMPLETE,Localization.UPLOADING);
+            yield break;
         }
         // We should only read the screen buffer after rendering is complete
         yield return new WaitForEndOfFrame();

@@ -304,7 +304,10 @@ public class Menu_Leaderboard : Menu
 
 									Game.BroadcastMessage(new Game.GameMessage(Game.MessageType.PostScore));
 
-									this.SetLeaderboard(this.currentLeaderboard);
+									// Marks the tab as changed, so SetLeaderboard also fetches the new name's rank.
+									int leaderboard = this.currentLeaderboard;
+									this.currentLeaderboard = -1;
+									this.SetLeaderboard(leaderboard);
 								}
 								else
 								{
@@ -334,7 +337,10 @@ public class Menu_Leaderboard : Menu
 
 									Game.BroadcastMessage(new Game.GameMessage(Game.MessageType.PostScore));
 
-									this.SetLeaderboard(this.currentLeaderboard);
+									// Marks the tab as changed, so SetLeaderboard also fetches the new name's rank.
+									int leaderboard = this.currentLeaderboard;
+									this.currentLeaderboard = -1;
+									this.SetLeaderboard(leaderboard);
 								}
 								else
 								{

@@ -56,8 +56,8 @@ public class Menu_MultiplayerResultMenu : Menu
                 if (playerWinOrder[i] == PhotonNetwork.player.name)
                 {
                     PlayerGameData data = Game.playerData;
-                    // The coins rise with list index: index 0 gets 0, index 2 gets 200.
-                    data.currency += i * 100;
+                    // The coins fall with list index: with three places, index 0 gets 200, index 2 gets 0.
+                    data.currency += (playerPositions.Length - 1 - i) * 100;
                     Game.playerData = data;
                 }
             }

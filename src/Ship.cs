@@ -252,7 +252,7 @@ public class Ship : GravityObject
 
         foreach(var touch in Input.touches)
         {
-            if(touch.position.x > Screen.width * 0.5f && (state & rightSide) == 0)
+            if(touch.position.x > Screen.width * 0.5f)
             {
                 state = state | rightSide;
             }

@@ -103,8 +103,9 @@ public class ThreadedDelegate : MonoBehaviour
         // during the walk land past the start index and first run next frame.
         for (var index = functions.Count - 1; index >= 0; --index)
         {
-            // Returning true keeps the function for the next frame. Returning false removes it.
-            if (!functions[index]())
+            // Returning true keeps the function for the next frame. Returning false, or throwing,
+            // removes it.
+            if (!Call(functions[index]))
             {
                 functions.RemoveAt(index);
             }
@@ -115,7 +116,7 @@ public class ThreadedDelegate : MonoBehaviour
     {
         for (var index = fixedFunctions.Count - 1; index >= 0; --index)
         {
-            if (!fixedFunctions[index]())
+            if (!Call(fixedFunctions[index]))
             {
                 fixedFunctions.RemoveAt(index);
             }
@@ -126,10 +127,27 @@ public class ThreadedDelegate : MonoBehaviour
     {
         for (var index = lateFunctions.Count - 1; index >= 0; --index)
         {
-            if (!lateFunctions[index]())
+            if (!Call(lateFunctions[index]))
             {
                 lateFunctions.RemoveAt(index);
             }
+        }
+    }
+
+    /// <summary>
+    /// Calls a per-frame function. One that throws is logged and counts as done, so it is removed
+    /// and the walk goes on to the others.
+    /// </summary>
+    static bool Call(Func<bool> function)
+    {
+        try
+        {
+            return function();
+        }
+        catch (Exception e)
+        {
+            Logger.LogError(e);
+            return false;
         }
     }
 

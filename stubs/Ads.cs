@@ -25,7 +25,7 @@ namespace ChartboostSDK
     public class Chartboost
     {
         public static event Func<CBLocation, bool> shouldDisplayInterstitial;
-        public static event Action<CBLocation, CBImpressionError> didFailToLoadInPlay;
+        public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial;
         public static event Action<CBLocation> didCloseInterstitial;
         public static event Action<CBLocation> didDisplayInterstitial;
 

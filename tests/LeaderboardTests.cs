@@ -65,6 +65,7 @@ public class LeaderboardTests : GameTest
         board.ValidateInput(" ace ");
 
         Assert.Equal("ACE", Game.playerData.name);
+        Assert.Equal("RANK: 1", board.currentRank.text);
         Assert.Equal("1. ACE 70", Row(board, 0));
         Assert.Equal("2. ZED 50", Row(board, 1));
         Assert.Equal(string.Empty, Row(board, 2).Trim());
@@ -112,6 +113,7 @@ public class LeaderboardTests : GameTest
         board.SetLeaderboard(1);
         board.ValidateInput("ACE");
         Assert.Equal("ACE", Game.playerData.name);
+        Assert.Equal("RANK: 1", board.currentRank.text);
         Assert.Null(Popup());
     }
 
@@ -232,6 +234,7 @@ public class LeaderboardTests : GameTest
         gameOver.ShareScoreFacebook();
         Assert.Contains(logs, l => l.StartsWith("Facebook feed") && l.EndsWith(".png") && url.Contains(Uri.EscapeDataString(l.Split(" | ").Last())));
         Run(0.1f);
+        Assert.Single(logs, l => l.StartsWith("Facebook feed"));
 
         ApiServer.Stop();
         Load();

@@ -126,6 +126,7 @@ public class MatchTests : GameTest
         Assert.Equal(MenuManager.Menus.MultiplayerResults, Menus.CurrentMenu);
         Assert.Equal(me + " WINS!", results.playerNameText.text);
         Assert.Equal(new[] { me, "EVE", "BOB" }, results.playerPositions.Select(p => p.text));
+        Assert.Equal(200, Game.playerData.currency);
 
         results.GoToNextMenu();
         Assert.Equal(MenuManager.Menus.MultiplayerResults, Menus.CurrentMenu);

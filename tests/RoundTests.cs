@@ -91,6 +91,11 @@ public class RoundTests : GameTest
         Assert.False(ship.rightBoosterLight.enabled || ship.rightBoosterObjects[0].enabled);
         Assert.True(ship.leftBoosterObjects[0].enabled);
 
+        // Two touches on the right half fire the right booster alone.
+        Input.SetTouches(right, right);
+        Run(0.1f);
+        Assert.True(ship.rightBoosterLight.enabled && !ship.leftBoosterLight.enabled);
+
         // With no booster the black hole pulls it down.
         Input.SetTouches();
         Run(1.5f);

@@ -155,6 +155,14 @@ public class SettingsTests : GameTest
         Game.myShip.transform.position += new Vector3(2, 0);
         Run(0.02f);
         Assert.Equal(at.x + 2 * 720 / 11.25f, rect.anchoredPosition.x, 1);
+
+        // Shown again for another transform, it follows that one alone.
+        Transform first = new GameObject("First").transform;
+        first.position = new Vector3(2, 0);
+        Menus.ShowSpeechBubble(first, "HI");
+        Menus.ShowSpeechBubble(new GameObject("Second").transform, "HI");
+        Run(0.02f);
+        Assert.Equal(at.x, rect.anchoredPosition.x, 1);
     }
 
     [Fact]
@@ -202,11 +210,13 @@ public class SettingsTests : GameTest
         ThreadedDelegate.ExecuteUpdateLoop(() => ++updates < 3);
         ThreadedDelegate.ExecuteFixedUpdateLoop(() => ++fixedUpdates < 4);
         ThreadedDelegate.ExecuteLateUpdateLoop(() => ++lateUpdates < 5);
+        int throws = 0;
+        ThreadedDelegate.ExecuteUpdateLoop(() => { ++throws; throw new InvalidOperationException(); });
 
         Assert.Empty(calls);
         Run(0.2f);
         Assert.Equal(new[] { "next", "after" }, calls);
-        Assert.Equal(new[] { 3, 4, 5 }, new[] { updates, fixedUpdates, lateUpdates });
+        Assert.Equal(new[] { 3, 4, 5, 1 }, new[] { updates, fixedUpdates, lateUpdates, throws });
         Run(0.3f);
         Assert.Equal(new[] { "next", "after", "delayed" }, calls);
     }
