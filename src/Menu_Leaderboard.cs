@@ -182,7 +182,7 @@ public class Menu_Leaderboard : Menu
 					if(leaderboard == 0)
 					{
 						// The offset is page times 10, e.g. page 3 requests rows 30–39.
-						Game.GetLeaderboardScoresWeekly(10, this.currentPage * 10, response => this.OnGlobalLeaderboardCallback(response, requestId), error => this.OnGobalLeaderboardError(error, requestId));
+						Game.GetLeaderboardScoresWeekly(10, this.currentPage * 10, response => this.OnGlobalLeaderboardCallback(response, requestId), error => this.OnGlobalLeaderboardError(error, requestId));
 
 						if(leaderboardChanged)
 						{
@@ -191,7 +191,7 @@ public class Menu_Leaderboard : Menu
 					}
 					else if(leaderboard == 1)
 					{
-						Game.GetLeaderboardScores(10, this.currentPage * 10, response => this.OnGlobalLeaderboardCallback(response, requestId), error => this.OnGobalLeaderboardError(error, requestId));
+						Game.GetLeaderboardScores(10, this.currentPage * 10, response => this.OnGlobalLeaderboardCallback(response, requestId), error => this.OnGlobalLeaderboardError(error, requestId));
 
 						if(leaderboardChanged)
 						{
@@ -273,7 +273,7 @@ public class Menu_Leaderboard : Menu
 			wordSet.Add(words[i].Trim());
 		}
 		
-		if(wordSet.Contains((text)))
+		if(wordSet.Contains(text))
 		{
 			this.nameInput.text = string.Empty;
 			MenuManager.Instance.ShowPopup(Localization.CANNOT_USE_NAME, "ERROR!");
@@ -458,17 +458,15 @@ public class Menu_Leaderboard : Menu
 				
 				foreach(object obj in list)
 				{
-					int i = index;
-					
 					Dictionary<string, object> entryData = (Dictionary<string, object>)obj;
 					Dictionary<string, object> userData = (Dictionary<string, object>)entryData["user"];
 					string name = (string)userData["name"];
 					name = name.ToUpper();
 					long score = (long)entryData["score"];
 					
-					this.items[i].playerName.text = string.Format(this.nameFormat, i+1, name);
-					this.items[i].score.text = string.Format(this.scoreFormat, score);
-					this.items[i].playerName.gameObject.SetActive(true);
+					this.items[index].playerName.text = string.Format(this.nameFormat, index+1, name);
+					this.items[index].score.text = string.Format(this.scoreFormat, score);
+					this.items[index].playerName.gameObject.SetActive(true);
 					
 					index += 1;
 					
@@ -521,16 +519,14 @@ public class Menu_Leaderboard : Menu
 				break;
 			}
 			
-			int index = i;
-			
 			string[] data = response[i].Split(',');
 			
 			string name = data[0].ToUpper();
 
 			// The displayed rank counts across pages, e.g. page 2, row 0 shows 21.
-			this.items[index].playerName.text = string.Format(this.nameFormat, this.currentPage * 10 + index+1, name);
-			this.items[index].score.text = string.Format(this.scoreFormat, data[1]);
-			this.items[index].playerName.gameObject.SetActive(true);
+			this.items[i].playerName.text = string.Format(this.nameFormat, this.currentPage * 10 + i+1, name);
+			this.items[i].score.text = string.Format(this.scoreFormat, data[1]);
+			this.items[i].playerName.gameObject.SetActive(true);
 		}
 		
 		for(int i=response.Length; i < this.items.Length; i++)
@@ -543,7 +539,7 @@ public class Menu_Leaderboard : Menu
 		{
 			// An empty page is shown as a failure. currentRequest is passed so the id check in the
 			// error handler passes.
-			this.OnGobalLeaderboardError("No players in leaderboard.", this.currentRequest);
+			this.OnGlobalLeaderboardError("No players in leaderboard.", this.currentRequest);
 		}
 		else if(response.Length < 10) 
 		{
@@ -552,7 +548,7 @@ public class Menu_Leaderboard : Menu
 		}
 	}
 
-	void OnGobalLeaderboardError(string error, Guid requestId)
+	void OnGlobalLeaderboardError(string error, Guid requestId)
 	{
 		if (requestId != this.currentRequest) {
 			return;
