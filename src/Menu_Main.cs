@@ -207,8 +207,7 @@ public class Menu_Main : Menu
     /// </summary>
     IEnumerator WaitToStart()
     {
-        var cg = MenuManager.Instance.mainMenuButton;
-        cg.interactable = false;
+        MenuManager.Instance.mainMenuButton.interactable = false;
         MenuManager.Instance.mainMenuButton.DOFade(0f, 0.25f);
 
         searchingText.text = Localization.PLAYERS_READY;
@@ -232,10 +231,10 @@ public class Menu_Main : Menu
     public void OnCreditsClick()
     {
         var pcg = playButtonLayout.GetComponent<CanvasGroup>();
-        var icg = multiplayerLayout.GetComponent<CanvasGroup>();
+        var mcg = multiplayerLayout.GetComponent<CanvasGroup>();
 
         pcg.interactable = false;
-        icg.interactable = false;
+        mcg.interactable = false;
     }
 
     public void OnFacebookShare()
@@ -245,12 +244,11 @@ public class Menu_Main : Menu
         eventSystem.enabled = false;
         if (FB.IsLoggedIn)
         {
-            var cs = Localization.FB_SHARE_GAME;
             FacebookDelegate cb = r =>
             {
                 eventSystem.enabled = true;
             };
-            FB.Feed(string.Empty, Game.AppStoreShareUrl, Localization.WONKY_SHIP, cs, string.Empty, Game.AppIconUrl, string.Empty, string.Empty, string.Empty, string.Empty, null, cb);
+            FB.Feed(string.Empty, Game.AppStoreShareUrl, Localization.WONKY_SHIP, Localization.FB_SHARE_GAME, string.Empty, Game.AppIconUrl, string.Empty, string.Empty, string.Empty, string.Empty, null, cb);
             UniversalAnalytics.LogEvent("Social", "Shared Game", "facebook", 0);
         }
         else
@@ -309,9 +307,7 @@ public class Menu_Main : Menu
                     PhotonNetwork.room.open = false;
                     PhotonNetwork.room.visible = false;
 
-                    byte code = 0;
-                    bool reliable = true;
-                    PhotonNetwork.RaiseEvent(code, null, reliable, new RaiseEventOptions()
+                    PhotonNetwork.RaiseEvent(0, null, true, new RaiseEventOptions()
                     {
                         Receivers = ExitGames.Client.Photon.ReceiverGroup.All
                     });
