@@ -81,7 +81,7 @@ public static class Localization
             catch
             {
                 // lineIndex is zero-based, one less than the line number shown in an editor.
-                Debug.LogError(string.Format("Error parsing {0} line {1}: {2}", language, lineIndex, (linesOfData[lineIndex])));
+                Debug.LogError(string.Format("Error parsing {0} line {1}: {2}", language, lineIndex, linesOfData[lineIndex]));
             }
         }
 

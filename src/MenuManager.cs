@@ -50,7 +50,7 @@ public class MenuManager : MonoBehaviour
     {
         // Re-selecting the current menu is ignored, except index 0 (Boot), which is always shown
         // again.
-        if ((int)Instance.CurrentMenu == index && index != 0)
+        if ((int)Instance.CurrentMenu == index && index != (int)Menus.Boot)
             return; //we are already showing this menu.
 
         // Null slots in the menus array are skipped, so a screen without a Menu object can still

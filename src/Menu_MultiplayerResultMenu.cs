@@ -20,8 +20,8 @@ public class Menu_MultiplayerResultMenu : Menu
     {
         base.Show();
         // Switching it off and on again replays the child tweens on every Show.
-        GetComponentInChildren<DG.Tweening.DOTweenVisualManager>().enabled = false;
-        GetComponentInChildren<DG.Tweening.DOTweenVisualManager>().enabled = true;
+        GetComponentInChildren<DOTweenVisualManager>().enabled = false;
+        GetComponentInChildren<DOTweenVisualManager>().enabled = true;
 
         if (string.IsNullOrEmpty(Menu_MultiplayerResultMenu.winner))
         {

@@ -138,14 +138,14 @@ public class Ship : GravityObject
     {
         if(isMine)
         {
-            var tempInput = GetInput();
+            var input = GetInput();
 
-            if((tempInput & PlayerState.LeftInput) == PlayerState.LeftInput)
+            if((input & PlayerState.LeftInput) == PlayerState.LeftInput)
             {
                 mRigidbody.AddForceAtPosition(mTransform.up * boosterStrength, leftBooster.position);
             }
 
-            if((tempInput & PlayerState.RightInput) == PlayerState.RightInput)
+            if((input & PlayerState.RightInput) == PlayerState.RightInput)
             {
                 mRigidbody.AddForceAtPosition(mTransform.up * boosterStrength, rightBooster.position);
             }
@@ -174,7 +174,7 @@ public class Ship : GravityObject
             }
 
             // Stored after use so OnPhotonSerializeView sends the input that was just applied.
-            currentState = tempInput;
+            currentState = input;
         }
         else
         {

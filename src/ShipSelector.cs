@@ -138,7 +138,7 @@ public class ShipSelector : MonoBehaviour,IDragHandler, IBeginDragHandler, IEndD
     }
 
 	public void Update(){
-		if(Game.State == global::Game.GameState.Running) return;
+		if(Game.State == Game.GameState.Running) return;
 		// Drag momentum decays toward 0 each frame, so a flick keeps scrolling briefly after
 		// release.
 		xDrag = Mathf.Lerp(xDrag,0,Time.deltaTime * smoothSpeed);
@@ -156,14 +156,14 @@ public class ShipSelector : MonoBehaviour,IDragHandler, IBeginDragHandler, IEndD
 	}
 
 	public void OnDrag(PointerEventData eventData) {	
-		if(global::Game.State != global::Game.GameState.MainMenu) return;
+		if(Game.State != Game.GameState.MainMenu) return;
 		if(MenuManager.Instance.CurrentMenu != MenuManager.Menus.Main) return;
 		xDrag = eventData.delta.x;
 		selectedShip = -1;
 	}
 
 	public void OnBeginDrag(PointerEventData eventData) {
-		if(global::Game.State != global::Game.GameState.MainMenu) return;
+		if(Game.State != Game.GameState.MainMenu) return;
 		if(MenuManager.Instance.CurrentMenu != MenuManager.Menus.Main) return;
 		selectedShip = -1;
 	}

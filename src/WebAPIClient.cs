@@ -21,11 +21,11 @@ public class WebAPIClient : MonoBehaviour
             // Reuses a client already in the scene before creating a new one.
             if (!mInstance)
             {
-                mInstance = FindObjectOfType<global::WebAPIClient>();
+                mInstance = FindObjectOfType<WebAPIClient>();
 
                 if (!mInstance)
                 {
-                    mInstance = (new GameObject("WebAPIClient")).AddComponent<global::WebAPIClient>();
+                    mInstance = new GameObject("WebAPIClient").AddComponent<WebAPIClient>();
                 }
 
                 DontDestroyOnLoad(mInstance.gameObject);

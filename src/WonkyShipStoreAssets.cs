@@ -69,8 +69,7 @@ public class WonkyShipStoreAssets : IStoreAssets
     /** The version of the StoreAssets schema defined in this class.**/
     public int GetVersion()
     {
-        var majors = Game.Instance.versionNumber.Replace(".", string.Empty);
-        return int.Parse(majors);
+        return int.Parse(Game.Instance.versionNumber.Replace(".", string.Empty));
     }
 
     /** The currencies that will be added to the game **/
